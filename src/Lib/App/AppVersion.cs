@@ -1,0 +1,56 @@
+using System;
+
+namespace Lib.App
+{
+    class AppVersion
+    {
+        /// <summary>
+        /// 自身のバージョンと、対象バージョンを比較する
+        /// </summary>
+        /// <param name="curretVersion"></param>
+        /// <param name="targetVersin"></param>
+        /// <returns></returns>
+        public static bool IsNewer(string curretVersion, string targetVersin)
+        {
+            string[] cv = curretVersion.Split('.');
+            string[] tv = targetVersin.Split('.');
+
+            int a1 = 0;
+            int a2 = 0;
+            int a3 = 0;
+            int b1 = 0;
+            int b2 = 0;
+            int b3 = 0;
+
+            a1 = int.Parse(cv[0]);
+            a2 = int.Parse(cv[1]);
+            a3 = int.Parse(cv[2]);
+
+            b1 = int.Parse(tv[0]);
+            b2 = int.Parse(tv[1]);
+            b3 = int.Parse(tv[2]);
+
+            if(a1 < b1)
+            {
+                return true;
+            }else if(a1>b1)
+            {
+                return false;
+            }
+
+            if (a2 < b2)
+            {
+                return true;
+            }else if(a2 > b2)
+            {
+                return false;
+            }
+
+            if (a3 < b3)
+            {
+                return true;
+            }
+            return false;
+        }
+    }
+}
