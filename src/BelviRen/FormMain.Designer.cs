@@ -115,6 +115,8 @@ namespace BelviRen
             this.picImage.Size = new System.Drawing.Size(800, 512);
             this.picImage.TabIndex = 7;
             this.picImage.TabStop = false;
+            this.picImage.MouseDown += new System.Windows.Forms.MouseEventHandler(this.FormMain_MouseDown);
+            this.picImage.MouseMove += new System.Windows.Forms.MouseEventHandler(this.FormMain_MouseMove);
             // 
             // lblVersion
             // 

@@ -253,7 +253,7 @@ namespace BelviRen
             // 背景イメージ作成
             try
             {
-                string imagePath = Application.StartupPath + "\\" + GlobalData.AppBackImage;
+                string imagePath = Path.Combine(Application.StartupPath, GlobalData.AppBackImage);
                 picImage.Image = Image.FromFile(imagePath);
             }
             catch (Exception excp)
