@@ -20,7 +20,7 @@ ini_value() {
 
 # 更新サーバーを起動する。$1 が配るフォルダ
 start_server() {
-    [ -f "$RUN/cert.pem" ] || openssl req -x509 -newkey rsa:2048 -nodes -days 3650 -subj /CN=localhost \
+    [ -f "$RUN/cert.pem" ] || openssl req -x509 -newkey rsa:2048 -nodes -days 3650 -subj "/CN=localhost/O=BelviRen stub $(date +%s)" \
         -addext subjectAltName=DNS:localhost -keyout "$RUN/key.pem" -out "$RUN/cert.pem" 2>/dev/null
     cert-sync --user "$RUN/cert.pem" >/dev/null
     echo "$(ini_value UpdateId):$(openssl passwd -apr1 "$(ini_value UpdatePw)")" > "$RUN/htpasswd"
