@@ -20,7 +20,6 @@ namespace BelviRen.Tests
         static readonly string stubRun = Environment.GetEnvironmentVariable("BELVIREN_STUB_RUN");
         static readonly string bin = Path.GetDirectoryName(typeof(FormMain).Assembly.Location);
 
-        string name;
         string folder;
         string stubLog;
         Process process;
@@ -29,9 +28,8 @@ namespace BelviRen.Tests
         /// <summary>
         /// 実行フォルダ（exe・設定ファイル・画像・アプリの代わり）と、サーバーが配るフォルダを用意する
         /// </summary>
-        void prepare(string testName, string updateVersion, string localFileName, string updatePw = null)
+        void prepare(string name, string updateVersion, string localFileName, string updatePw = null)
         {
-            name = testName;
             folder = Path.Combine(Path.GetTempPath(), "jobs", name);
             stubLog = Path.Combine(folder, "stub.log");
             if (Directory.Exists(folder)) Directory.Delete(folder, true);
@@ -80,12 +78,17 @@ namespace BelviRen.Tests
             process.BeginOutputReadLine();
         }
 
+        string outputText()
+        {
+            lock (output) return output.ToString();
+        }
+
         /// <summary>
         /// プログラムの終了を待ち、アプリ・インストーラーの代わりが記録した呼び出しを返す
         /// </summary>
         string waitExit()
         {
-            Assert.True(process.WaitForExit(30000), "終了しません: " + output);
+            Assert.True(process.WaitForExit(30000), "終了しません: " + outputText());
             Thread.Sleep(1000);
             return File.Exists(stubLog) ? File.ReadAllText(stubLog).Trim() : "";
         }
@@ -95,7 +98,7 @@ namespace BelviRen.Tests
         /// </summary>
         string waitErrorScreen()
         {
-            for (int i = 0; i < 300 && !output.ToString().Contains("downloadFile()::wait end"); i++)
+            for (int i = 0; i < 300 && !outputText().Contains("downloadFile()::wait end"); i++)
             {
                 Thread.Sleep(100);
             }
