@@ -401,10 +401,11 @@ namespace BelviRen
             
             Lib.Log.LogWriter.trace(string.Format("unzip()::targetFile={0}, folder={1}", targetFile, targetFolder));
 
+            FileStream fs = null;
             try
             {
                 // ZIPファイル
-                FileStream fs = new FileStream(targetFile, FileMode.Open);
+                fs = new FileStream(targetFile, FileMode.Open);
 
                 // ZIP解凍する
                 ZipArchive za = new ZipArchive(fs, ZipArchiveMode.Read);
@@ -421,6 +422,12 @@ namespace BelviRen
                     {
                         throw new IOException("ZIP entry is outside the target folder: " + ze.FullName);
                     }
+                    Directory.CreateDirectory(Path.GetDirectoryName(destPath));
+                    if (ze.Name == "")
+                    {
+                        // フォルダの項目
+                        continue;
+                    }
                     File.Delete(destPath);
                     ze.ExtractToFile(destPath);
                 }
@@ -431,6 +438,7 @@ namespace BelviRen
             }
             catch (Exception e)
             {
+                fs?.Close();
                 Lib.Log.LogWriter.trace(string.Format("unzip()::erro e={0}", e.Message));
 
                 Lib.Error.ErrorLib.setSystemError(Lib.Error.ErrorLib.ERROR_GROUP_SYSTEM, FormMain.ERROR_CODE_GET_NEW_INSTALLER, "ZIP解凍ができません");

@@ -56,6 +56,8 @@ namespace BelviRen.Tests
                 using (ZipArchive zip = ZipFile.Open(Path.Combine(served, localFileName), ZipArchiveMode.Create))
                 {
                     zip.CreateEntryFromFile(Path.Combine(stubRun, "MainApp.exe"), "setup.exe");
+                    zip.CreateEntry("data/");
+                    using (StreamWriter w = new StreamWriter(zip.CreateEntry("data/sub/readme.txt").Open())) w.Write("x");
                 }
             }
             else
@@ -141,6 +143,7 @@ namespace BelviRen.Tests
             prepare("newerzip", "1.1.0", "BelviRen_setup.zip");
             start();
             Assert.Equal(Path.GetTempPath() + "\\newerzip\\setup.exe /quiet", waitExit());
+            Assert.Equal("x", File.ReadAllText(Path.Combine(Path.GetTempPath(), "newerzip", "data", "sub", "readme.txt")));
         }
 
         [Fact]
@@ -164,9 +167,13 @@ namespace BelviRen.Tests
         public void ErrorScreen_CloseButtonExits()
         {
             prepare("errorclose", "1.0.0", "BelviRen_setup.zip", "wrong");
+            string previous = Path.Combine(Path.GetTempPath(), "errorclose", "UpdateInfo.ini");
+            Directory.CreateDirectory(Path.GetDirectoryName(previous));
+            File.WriteAllText(previous, "previous");
             start();
             click(waitErrorScreen(), 682, 535);
             Assert.Equal("", waitExit());
+            Assert.Equal("previous", File.ReadAllText(previous));
         }
 
         [Fact]

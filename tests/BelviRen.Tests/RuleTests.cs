@@ -41,6 +41,14 @@ namespace BelviRen.Tests
         }
 
         [Fact]
+        public void BizYear_OneBizMonthHasOneYear()
+        {
+            Assert.Equal(2027, Lib.DateTimes.DateTimeLib.getBizYear(new DateTime(2026, 12, 21)));
+            Assert.Equal(2027, Lib.DateTimes.DateTimeLib.getBizYear(new DateTime(2027, 1, 20)));
+            Assert.Equal(2027, Lib.DateTimes.DateTimeLib.getBizYear(new DateTime(2027, 12, 20)));
+        }
+
+        [Fact]
         public void GetStringRight_Branches()
         {
             Assert.Equal("", form.getStringRight(null, 4));

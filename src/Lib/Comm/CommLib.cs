@@ -50,22 +50,24 @@ namespace Lib.Comm
                     {
                         ret = sftp.GetAttributes(pathRemote);
                     }
-                    Stream fileStream = System.IO.File.OpenWrite(pathLocal_tmp);
-                    IAsyncResult asyncResult = sftp.BeginDownloadFile(pathRemote, fileStream);
-                    SftpDownloadAsyncResult result = asyncResult as SftpDownloadAsyncResult;
-                    int pro = 0;
-                    while (!result.IsCompleted)
+                    using (Stream fileStream = System.IO.File.Create(pathLocal_tmp))
                     {
-                        pro = (int)((long)(result.DownloadedBytes * 100) / ret.Size);
+                        IAsyncResult asyncResult = sftp.BeginDownloadFile(pathRemote, fileStream);
+                        SftpDownloadAsyncResult result = asyncResult as SftpDownloadAsyncResult;
+                        int pro = 0;
+                        while (!result.IsCompleted)
+                        {
+                            pro = (int)((long)(result.DownloadedBytes * 100) / Math.Max(ret.Size, 1));
+                            Lib.Log.LogWriter.trace(string.Format("progress = {0}%  of {1}/{2}", pro, result.DownloadedBytes, ret.Size));
+                            updateProgressMessage?.Invoke(pro);
+                            Application.DoEvents();
+                        }
+                        pro = (int)((long)(result.DownloadedBytes * 100) / Math.Max(ret.Size, 1));
                         Lib.Log.LogWriter.trace(string.Format("progress = {0}%  of {1}/{2}", pro, result.DownloadedBytes, ret.Size));
                         updateProgressMessage?.Invoke(pro);
-                        Application.DoEvents();
+                        sftp.EndDownloadFile(asyncResult);
+                        fileStream.Close();
                     }
-                    pro = (int)((long)(result.DownloadedBytes * 100) / ret.Size);
-                    Lib.Log.LogWriter.trace(string.Format("progress = {0}%  of {1}/{2}", pro, result.DownloadedBytes, ret.Size));
-                    updateProgressMessage?.Invoke(pro);
-                    sftp.EndDownloadFile(asyncResult);
-                    fileStream.Close();
 
                     // 完成品ファイル名に変更
                     System.IO.File.Delete(pathLocal);
@@ -122,7 +124,6 @@ namespace Lib.Comm
             _updateProgressMessage = updateProgressMessage;
             _pathLocal = pathLocal;
             _pathLocalTemp = pathLocal + ".filepart";
-            File.Delete(_pathLocal);
             string url = "https://" + host + pathRemote;
             Lib.Log.LogWriter.trace("url = " + url);
             progress_pct = 0;

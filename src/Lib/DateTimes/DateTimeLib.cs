@@ -28,10 +28,6 @@ namespace Lib.DateTimes
             {
                 year += 1;
             }
-            if ((dt.Month == 1) && (dt.Day <= 20))
-            {
-                year -= 1;
-            }
 
             return year;
         }
