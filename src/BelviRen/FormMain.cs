@@ -304,9 +304,9 @@ namespace BelviRen
 
             GlobalData.UpdateVersion = settingw.Read(FormMain.UPDATE_INFO_FILE, "AppVersion", "");
             GlobalData.RemoteFileName = settingw.Read(FormMain.UPDATE_INFO_FILE, "RemoteFileName", "");
-            GlobalData.LocalFileName = settingw.Read(FormMain.UPDATE_INFO_FILE, "LocalFileName ", "");
-            GlobalData.InstallOption = settingw.Read(FormMain.UPDATE_INFO_FILE, "InstallOption  ", "");
-            GlobalData.InstallerExeName = settingw.Read(FormMain.UPDATE_INFO_FILE, "InstallerExeName  ", "");
+            GlobalData.LocalFileName = settingw.Read(FormMain.UPDATE_INFO_FILE, "LocalFileName", "");
+            GlobalData.InstallOption = settingw.Read(FormMain.UPDATE_INFO_FILE, "InstallOption", "");
+            GlobalData.InstallerExeName = settingw.Read(FormMain.UPDATE_INFO_FILE, "InstallerExeName", "");
 
             if (GlobalData.UpdateVersion == "" || GlobalData.RemoteFileName == "" || GlobalData.LocalFileName == "" || GlobalData.InstallerExeName == "")
             {
