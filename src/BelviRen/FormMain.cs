@@ -188,7 +188,7 @@ namespace BelviRen
         {
 
             // 設定情報取得
-            getSettinInfo("BelviRen");
+            getSettingInfo("BelviRen");
 
 
             // フォームの初期化
@@ -217,7 +217,7 @@ namespace BelviRen
         ///
         /// <param name="section">セクション名</param>
         ///
-        private void getSettinInfo(string section)
+        private void getSettingInfo(string section)
         {
             string strSettingFile = Application.StartupPath + "\\" + Path.GetFileNameWithoutExtension(Application.ExecutablePath) + ".ini";
             if (File.Exists(strSettingFile) == false)

@@ -7,13 +7,13 @@ namespace Lib.App
         /// <summary>
         /// 自身のバージョンと、対象バージョンを比較する
         /// </summary>
-        /// <param name="curretVersion"></param>
-        /// <param name="targetVersin"></param>
+        /// <param name="currentVersion"></param>
+        /// <param name="targetVersion"></param>
         /// <returns></returns>
-        public static bool IsNewer(string curretVersion, string targetVersin)
+        public static bool IsNewer(string currentVersion, string targetVersion)
         {
-            string[] cv = curretVersion.Split('.');
-            string[] tv = targetVersin.Split('.');
+            string[] cv = currentVersion.Split('.');
+            string[] tv = targetVersion.Split('.');
 
             int a1 = 0;
             int a2 = 0;

@@ -34,24 +34,24 @@ namespace Lib.Log
             trace(obj.ToString(), callerFilePath, callerMemberName, callerLineNumber);
         }
         public static void trace(
-            string messsage
+            string message
             , [CallerFilePath] string callerFilePath = ""
             , [CallerMemberName] string callerMemberName = ""
             , [CallerLineNumber] int callerLineNumber = 0
             )
         {
             string filePath = callerFilePath;
-            int lastSlush = callerFilePath.LastIndexOf("\\");
-            if (lastSlush >= 0 && lastSlush != callerFilePath.Length - 1)
+            int lastSlash = callerFilePath.LastIndexOf("\\");
+            if (lastSlash >= 0 && lastSlash != callerFilePath.Length - 1)
             {
-                filePath = filePath.Substring(lastSlush + 1);
+                filePath = filePath.Substring(lastSlash + 1);
             }
             string str = string.Format("({0}) {1} {2} ({3}) {4}"
                 , DateTimeLib.getDateTimeSimple(DateTime.Now)
                 , filePath
                 , callerMemberName
                 , callerLineNumber
-                , messsage + "\n");
+                , message + "\n");
             Console.Write(str);
             outputToFile(str);
         }
@@ -65,7 +65,7 @@ namespace Lib.Log
         /// <summary>
         /// ログファイル出力　出力するかどうか
         /// </summary>
-        public static bool IsOuputToFile { get; set; } = false;
+        public static bool IsOutputToFile { get; set; } = false;
         public static string LogFilePath { get; set; } = "";
         public static string LogFileFullPath { get; set; } = "";
 
@@ -86,14 +86,14 @@ namespace Lib.Log
                     "確認",
                     MessageBoxButtons.YesNo) == DialogResult.Yes)
                 {
-                    IsOuputToFile = false;
+                    IsOutputToFile = false;
                 }
                 return false;
             }
         }
         private static void outputToFile(string log)
         {
-            if (!IsOuputToFile)
+            if (!IsOutputToFile)
             {
                 return;
             }
@@ -114,7 +114,7 @@ namespace Lib.Log
                     "確認",
                     MessageBoxButtons.YesNo) == DialogResult.Yes)
                 {
-                    IsOuputToFile = false;
+                    IsOutputToFile = false;
                 }
             }
         }
