@@ -15,20 +15,13 @@ namespace Lib.App
             string[] cv = currentVersion.Split('.');
             string[] tv = targetVersion.Split('.');
 
-            int a1 = 0;
-            int a2 = 0;
-            int a3 = 0;
-            int b1 = 0;
-            int b2 = 0;
-            int b3 = 0;
+            int a1 = int.Parse(cv[0]);
+            int a2 = int.Parse(cv[1]);
+            int a3 = int.Parse(cv[2]);
 
-            a1 = int.Parse(cv[0]);
-            a2 = int.Parse(cv[1]);
-            a3 = int.Parse(cv[2]);
-
-            b1 = int.Parse(tv[0]);
-            b2 = int.Parse(tv[1]);
-            b3 = int.Parse(tv[2]);
+            int b1 = int.Parse(tv[0]);
+            int b2 = int.Parse(tv[1]);
+            int b3 = int.Parse(tv[2]);
 
             if(a1 < b1)
             {

@@ -21,9 +21,7 @@ namespace Lib.DateTimes
         /// <returns>給与君年度</returns>
         public static int getBizYear(DateTime dt)
         {
-            int year = 0;
-
-            year = dt.Year;
+            int year = dt.Year;
             if ((dt.Month == 12) && (dt.Day >= 21))
             {
                 year += 1;
@@ -39,9 +37,7 @@ namespace Lib.DateTimes
         /// <returns></returns>
         public static int getBizMonth(DateTime dt)
         {
-            int mon = 0;
-
-            mon = dt.Month;
+            int mon = dt.Month;
             if (dt.Day >= 21)
             {
                 if (mon < 12)
