@@ -66,7 +66,6 @@ namespace Lib.Comm
                         Lib.Log.LogWriter.trace(string.Format("progress = {0}%  of {1}/{2}", pro, result.DownloadedBytes, ret.Size));
                         updateProgressMessage?.Invoke(pro);
                         sftp.EndDownloadFile(asyncResult);
-                        fileStream.Close();
                     }
 
                     // 完成品ファイル名に変更
